@@ -11,6 +11,9 @@ namespace _app {
 
 			int mrot_count = mrot.Count();
 			int rot_count = rot.Count();
+
+			System.Console.WriteLine("Active objects by name: " + mrot_count);
+			System.Console.WriteLine("Running objects: " + rot_count);
 		}
 	}
 }

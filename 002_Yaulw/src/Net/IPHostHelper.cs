@@ -802,9 +802,9 @@ namespace Yaulw.Net
                     new ManagementPath(String.Format("Win32_LogicalDisk='{0}'", strDriveLetter));
 
                 UInt32 uintDriveType =
-                    Convert.ToUInt32(mObj["DriveType"]);
+                    System.Convert.ToUInt32(mObj["DriveType"]);
 
-                string strReturnPath = Convert.ToString(mObj["ProviderName"]);
+                string strReturnPath = System.Convert.ToString(mObj["ProviderName"]);
 
                 mObj = null;
 
@@ -834,7 +834,7 @@ namespace Yaulw.Net
                     new ManagementPath(String.Format("Win32_LogicalDisk='{0}'", strDriveLetter));
 
                 UInt32 uintDriveType =
-                    Convert.ToUInt32(mObj["DriveType"]);
+                    System.Convert.ToUInt32(mObj["DriveType"]);
 
                 mObj = null;
 

@@ -31,7 +31,7 @@ namespace Yaulw.Net
                 {
                     using (WebClient client = new WebClient())
                     {
-                        if (File.Exists(LocalFileNameNPath) == false || bOverwriteExisting == true)
+                        if (System.IO.File.Exists(LocalFileNameNPath) == false || bOverwriteExisting == true)
                             client.DownloadFile(URLFileNameNPath, LocalFileNameNPath);
                     }
                     bRet = true;

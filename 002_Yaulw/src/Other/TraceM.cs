@@ -45,7 +45,7 @@ namespace Yaulw.Other
                 return;
 
             // get TLS values quick
-            uint threadID = unchecked((uint)Thread.CurrentThread.ManagedThreadId);
+            uint threadID = unchecked((uint)System.Threading.Thread.CurrentThread.ManagedThreadId);
 
             // create entries..
             if (!s_ThreadTraceBeginTSMap.ContainsKey(threadID))
@@ -66,7 +66,7 @@ namespace Yaulw.Other
                 return;
 
             // get TLS values quick
-            uint threadID = unchecked((uint)Thread.CurrentThread.ManagedThreadId);
+            uint threadID = unchecked((uint)System.Threading.Thread.CurrentThread.ManagedThreadId);
 
             // look up entries..
             if (s_ThreadTraceBeginTSMap.ContainsKey(threadID))

@@ -62,9 +62,8 @@ namespace Yaulw.Other
 
         public Versioning(int MajorVersion, int MinorVersion, int BuildNumber)
         {
-            // The build check reads the field, which is still STAR_ALL at this point, not the
-            // BuildNumber argument, so a build number below -1 is not rejected.
-            if (MajorVersion >= STAR_ALL && MinorVersion >= STAR_ALL && _BuildNumber >= STAR_ALL)
+            // Each part must be STAR_ALL or more.
+            if (MajorVersion >= STAR_ALL && MinorVersion >= STAR_ALL && BuildNumber >= STAR_ALL)
             {
                 _MajorVersion = MajorVersion;
                 _MinorVersion = MinorVersion;
@@ -76,9 +75,8 @@ namespace Yaulw.Other
 
         public Versioning(int MajorVersion, int MinorVersion, int BuildNumber, int RevisionNumber)
         {
-            // As in the three-part constructor, the build check reads the field rather than the
-            // argument.
-            if (MajorVersion >= STAR_ALL && MinorVersion >= STAR_ALL && _BuildNumber >= STAR_ALL && RevisionNumber >= STAR_ALL)
+            // As in the three-part constructor, each part must be STAR_ALL or more.
+            if (MajorVersion >= STAR_ALL && MinorVersion >= STAR_ALL && BuildNumber >= STAR_ALL && RevisionNumber >= STAR_ALL)
             {
                 _MajorVersion = MajorVersion;
                 _MinorVersion = MinorVersion;
@@ -129,7 +127,7 @@ namespace Yaulw.Other
         {
             // A null or empty path, a missing file, or a failure while reading version info all
             // give null rather than an exception.
-            if (string.IsNullOrEmpty(FileNameNPath) == false && File.Exists(FileNameNPath))
+            if (string.IsNullOrEmpty(FileNameNPath) == false && System.IO.File.Exists(FileNameNPath))
             {
                 try
                 {

@@ -32,7 +32,7 @@ namespace Yaulw.Process
         {
             // Returns null when the executable path is empty or the file does not exist, and does
             // not throw.
-            if (string.IsNullOrEmpty(ExeFileNPath) == false && File.Exists(ExeFileNPath))
+            if (string.IsNullOrEmpty(ExeFileNPath) == false && System.IO.File.Exists(ExeFileNPath))
             {
                 ProcessStartInfo processStart = new ProcessStartInfo(ExeFileNPath, CmdLine);
 
@@ -88,7 +88,7 @@ namespace Yaulw.Process
         /// <returns></returns>
         public static ProcessStartInfo CreateCMDScriptProcess(string scriptFileNPath, bool bUseRunAs = false)
         {
-            if (string.IsNullOrEmpty(scriptFileNPath) == false && File.Exists(scriptFileNPath))
+            if (string.IsNullOrEmpty(scriptFileNPath) == false && System.IO.File.Exists(scriptFileNPath))
             {
 
                 // The script path is quoted so that paths containing spaces reach cmd.exe as one

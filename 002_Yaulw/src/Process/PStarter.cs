@@ -44,7 +44,7 @@ namespace Yaulw.Process
 
             string retVal = string.Empty;
 
-            if (p != null && File.Exists(p.FileName))
+            if (p != null && System.IO.File.Exists(p.FileName))
             {
                 try
                 {
@@ -79,12 +79,19 @@ namespace Yaulw.Process
         /// </summary>
         public static uint StartProcess(ProcessStartInfo processStart, bool bWait, bool bMustBeUnique)
         {
-            if (processStart != null && File.Exists(processStart.FileName))
+            if (processStart != null && System.IO.File.Exists(processStart.FileName))
             {
+                // A unique process is started only when none of ours runs that executable yet.
+                if (bMustBeUnique && ContainsProcessExe(processStart.FileName))
+                    return 0;
+
                 try
                 {
                     // Get the Process 
                     Process t = Process.Start(processStart);
+
+                    // record it, lowercased as ContainsProcessExe compares it
+                    _StartedProcesses[(uint)t.Id] = processStart.FileName.ToLower();
 
                     // Wait loading to finish  
                     if (bWait)
@@ -163,7 +170,7 @@ namespace Yaulw.Process
                             User32.PostMessage(Handle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
 
                             // give it a second but waiting won't help, since the window can't close while the process is frozen lol
-                            Thread.Sleep(TimeSpan.FromSeconds((double)MainWindowCloseWaitTimeInSeconds));
+                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)MainWindowCloseWaitTimeInSeconds));
 
                             // this isn't fool proof, and the process might not have listened to that call
                             try
@@ -194,7 +201,7 @@ namespace Yaulw.Process
                     }
 
                     // give it a second but waiting won't help, since the window can't close while the process is frozen lol
-                    Thread.Sleep(TimeSpan.FromSeconds((double)CloseWaitTimeInSeconds));
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)CloseWaitTimeInSeconds));
 
                     // finally see if the process has any handle on it's process id
                     try
@@ -226,15 +233,23 @@ namespace Yaulw.Process
 
         public static uint[] AllStartedProcessIDs()
         {
-            return null;
+            return new List<uint>(_StartedProcesses.Keys).ToArray();
         }
 
         #endregion
 
         #region PerformGeneralCleanupOfAllStartedProcessIDs
 
+        /// <summary>
+        /// Drops every recorded PID that is not among the currently running ones.
+        /// </summary>
         public static void PerformGeneralCleanupOfAllStartedProcessIDs(uint[] currentlyRunningPIDs)
         {
+            foreach (uint PID in AllStartedProcessIDs())
+            {
+                if (Array.IndexOf(currentlyRunningPIDs, PID) == -1)
+                    _StartedProcesses.Remove(PID);
+            }
         }
         #endregion
 
@@ -297,8 +312,8 @@ namespace Yaulw.Process
         #region Private Static Data-Members...
 
         /// <summary>
-        /// Maps a PID to the executable name of a process started through this class. Nothing shown
-        /// here adds entries to it.
+        /// Maps a PID to the lowercased executable name of a process started through this class;
+        /// StartProcess adds the entries.
         /// </summary>
         static Dictionary<uint, string> _StartedProcesses = new Dictionary<uint, string>();
 

@@ -213,10 +213,9 @@ namespace Yaulw.Process
 
                                 if (indexOfFirst > -1 && indexOfSecond > -1)
                                 {
-                                    // The Substring length indexOfSecond - 1 equals the path
-                                    // length only when the first quote is at index 0, which is the
-                                    // usual case after Trim.
-                                    ProcessFileNameNPath = Win32.Functions.GetLongFileNameNPathOrPath(CommandLine.Substring(indexOfFirst + 1, indexOfSecond - 1));
+                                    // The path is the text between the two quotes, wherever the
+                                    // first one stands.
+                                    ProcessFileNameNPath = Win32.Functions.GetLongFileNameNPathOrPath(CommandLine.Substring(indexOfFirst + 1, indexOfSecond - indexOfFirst - 1));
                                     // The parameters start two characters after the closing quote,
                                     // which skips the quote and one separating space. For example,
                                     // "\"C:\\a.exe\" x y" gives "x y".

@@ -109,7 +109,7 @@ namespace Yaulw.Process
                 return false;
 
             if (nStartupDelayInSeconds > 0)
-                Thread.Sleep(TimeSpan.FromSeconds((double)nStartupDelayInSeconds));
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)nStartupDelayInSeconds));
 
             bool Success = StartService(ServiceName, WaitTimeoutInSeconds);
 
