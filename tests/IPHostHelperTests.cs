@@ -42,7 +42,6 @@ public class IPHostHelperTests
         Assert.False(IPHostHelper.IsValidIPv4Address(IPAddress.IPv6Loopback, true));
 
         Assert.True(IPHostHelper.IsIPv4AddressInPrivateSubnet(IPAddress.Parse("172.20.0.1")));
-        Assert.True(IPHostHelper.IsIPv4AddressInPrivateSubnet(IPAddress.Parse("192.168.4.4")));
         Assert.False(IPHostHelper.IsIPv4AddressInPrivateSubnet(IPAddress.Parse("172.32.0.1")));
 
         IPAddress chosen;

@@ -12,17 +12,21 @@ public class MsgBoxTests
     static string Answer(System.Func<DialogResult> show, string answer, out DialogResult result)
     {
         string title = null;
+        int ticks = 0;
         using (Timer timer = new Timer { Interval = 100 })
         {
             timer.Tick += (sender, e) =>
             {
                 Form box = Application.OpenForms.Cast<Form>().LastOrDefault();
                 Button button = box == null ? null : box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
-                if (button == null)
+                if (box == null || (button == null && ++ticks < 50))
                     return;
                 timer.Stop();
                 title = box.Text;
-                button.PerformClick();
+                if (button != null)
+                    button.PerformClick();
+                else
+                    box.Close();    // no such button: the test fails instead of waiting
             };
             timer.Start();
             result = show();
@@ -44,7 +48,7 @@ public class MsgBoxTests
             Assert.Equal("Info (Save)", Answer(() => MsgBox.ShowInfo("Save", "Saved.", MessageBoxButtons.YesNo), "No", out result));
             Assert.Equal(DialogResult.No, result);
 
-            Assert.Equal("Fatal (Load)", Answer(() => MsgBox.ShowFatalError("Load", new string('x', 150)), "OK", out result));
+            Assert.Equal("Fatal (Load)", Answer(() => MsgBox.ShowFatalError("Load", string.Join(" ", Enumerable.Repeat("abcdefg", 20))), "OK", out result));
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("Error", Answer(() => MsgBox.ShowError("", "Failed."), "OK", out result));
         }
