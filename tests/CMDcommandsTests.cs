@@ -7,7 +7,7 @@ public class CMDcommandsTests
     public void BuildsNetUseCommands()
     {
         Assert.Equal(@"net use \\localhost\test /User:editor pwd", CMDcommands.net_use(@"\\localhost\test", "editor", "pwd"));
-        Assert.Equal(@"net use V: \\localhost\test /User:editor pwd PERSISTENT:YES", CMDcommands.net_use_persist(@"\\localhost\test", "V", "editor", "pwd"));
+        Assert.Equal(@"net use V: \\localhost\test /User:editor pwd /PERSISTENT:YES", CMDcommands.net_use_persist(@"\\localhost\test", "V", "editor", "pwd"));
         Assert.Equal(@"net use /delete \\localhost\test", CMDcommands.net_delete(@"\\localhost\test"));
         Assert.Equal("net use /delete V:", CMDcommands.net_delete_persist("V"));
     }

@@ -43,6 +43,8 @@ public class IPHostHelperTests
 
         Assert.True(IPHostHelper.IsIPv4AddressInPrivateSubnet(IPAddress.Parse("172.20.0.1")));
         Assert.False(IPHostHelper.IsIPv4AddressInPrivateSubnet(IPAddress.Parse("172.32.0.1")));
+        Assert.True(IPHostHelper.IsHostOrIPLocal("127.0.0.1"));
+        Assert.False(IPHostHelper.IsHostOrIPLocal("10.1.2.3"));
 
         IPAddress chosen;
         Assert.True(IPHostHelper.AreIPAddressesDifferent(null, IPAddress.Loopback, out chosen));

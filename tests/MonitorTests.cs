@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 using Yaulw.Monitor;
+using Yaulw.Xml;
 
 public class MonitorTests : IDisposable
 {
@@ -65,5 +66,26 @@ public class MonitorTests : IDisposable
         Assert.Empty(new MonitorDataStore(file, new List<string> { "Tool" }, errors.Add).ReadData(true).MonitoredProcesses.ProcessExes);
         Assert.Empty(errors);
         Assert.Throws<ArgumentException>(() => new MonitorDataStore("", null, null));
+
+        // a file that doesn't parse is replaced by an empty configuration
+        File.WriteAllText(file, "not xml");
+        Assert.Empty(new MonitorDataStore(file, null, errors.Add).ReadData(false).MonitoredProcesses.ProcessExes);
+        Assert.Empty(new XSerializer().ReadFromFile<MonitorConfiguration>(file).MonitoredProcesses.ProcessExes);
+    }
+
+    [Fact]
+    public void ACloneChangesApartFromItsOriginal()
+    {
+        MonitorConfiguration original = new MonitorConfiguration();
+        original.MonitoredProcesses.AddProcessExe(_exe, "-a", _folder);
+        MonitorConfiguration clone = (MonitorConfiguration)original.Clone();
+        Assert.Equal(0, original.MonitoredProcesses.CompareTo(clone.MonitoredProcesses));
+
+        clone.MonitoredProcesses.ProcessExes[0].AllowRestart = false;
+        clone.MonitoredProcesses.AddProcessExe(_exe, "-a", "/other");
+
+        Assert.True(original.MonitoredProcesses.ProcessExes[0].AllowRestart);
+        Assert.Equal(_folder, original.MonitoredProcesses.ProcessExes[0].WorkingDirectory);
+        Assert.NotEqual(0, original.MonitoredProcesses.CompareTo(clone.MonitoredProcesses));
     }
 }

@@ -51,6 +51,8 @@ public class MsgBoxTests
             Assert.Equal("Fatal (Load)", Answer(() => MsgBox.ShowFatalError("Load", string.Join(" ", Enumerable.Repeat("abcdefg", 20))), "OK", out result));
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("Error", Answer(() => MsgBox.ShowError("", "Failed."), "OK", out result));
+            Assert.Equal("Info (None)", Answer(() => MsgBox.ShowInfo((IWin32Window)null, "None", "No owner."), "OK", out result));
+            Assert.Equal(DialogResult.OK, result);
         }
         finally
         {

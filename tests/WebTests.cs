@@ -68,7 +68,7 @@ public class WebTests : IDisposable
         Assert.False(WCHelper.DownloadFileFromURL(_server.Url + "missing.html", local, true));
 
         Assert.Equal("<p>page</p>", WCHelper.ScreenScrapeFromURL(_server.Url + "page.html"));
-        Assert.Equal("", WCHelper.ScreenScrapeFromURL(_server.Url + "missing.html"));
+        Assert.Null(WCHelper.ScreenScrapeFromURL(_server.Url + "missing.html"));
     }
 
     [Fact]

@@ -4,7 +4,7 @@
  */
 #include <stdint.h>
 
-int64_t DwmIsCompositionEnabled(int *pfEnabled)
+int32_t DwmIsCompositionEnabled(int *pfEnabled)
 {
     *pfEnabled = 0;
     return 0;

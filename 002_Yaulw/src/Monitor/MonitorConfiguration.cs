@@ -53,8 +53,7 @@ namespace Yaulw.Monitor
         #region IClonable overrides
         public object Clone()
         {
-            // Each list is cloned through its own Clone, which copies the list but not the entries
-            // it holds.
+            // Each list is cloned through its own Clone, which copies the entries it holds as well.
             return new MonitorConfiguration { MonitoredProcesses = (MonitoredProcessesW)MonitoredProcesses.Clone(), MonitoredServices = (MonitoredServicesW)MonitoredServices.Clone() };
         }
         #endregion
@@ -412,9 +411,11 @@ namespace Yaulw.Monitor
             #region IClonable overrides
             public object Clone()
             {
-                // ArrayList.Clone is shallow, so the copy holds the same ProcessExe objects; PID,
-                // error state and time lists stay shared between the original and the copy.
-                return new MonitoredProcessesW { m_ArrayList = (System.Collections.ArrayList)this.m_ArrayList.Clone() };
+                // Each ProcessExe is cloned too, so a change made through the copy leaves the
+                // original's entries as they are.
+                MonitoredProcessesW copy = new MonitoredProcessesW();
+                foreach (ProcessExe p in m_ArrayList) copy.m_ArrayList.Add(p.Clone());
+                return copy;
             }
             #endregion
         }
@@ -896,9 +897,10 @@ namespace Yaulw.Monitor
             #region IClonable overrides
             public object Clone()
             {
-                // ArrayList.Clone is shallow, so the copy holds the same ServiceExe objects and
-                // shares their error state and time lists.
-                return new MonitoredServicesW { m_ArrayList = (System.Collections.ArrayList)this.m_ArrayList.Clone() };
+                // Each ServiceExe is cloned too, so the copy and the original share no entries.
+                MonitoredServicesW copy = new MonitoredServicesW();
+                foreach (ServiceExe s in m_ArrayList) copy.m_ArrayList.Add(s.Clone());
+                return copy;
             }
             #endregion
         }

@@ -122,11 +122,11 @@ namespace Yaulw.Monitor
 
             }
 
-            // When both reads fail, null is written to the file and it is read again, so the
-            // caller may still get null if that read fails too.
+            // When both reads fail, an empty configuration is written to the file and it is read
+            // again.
             if (_RunTimeWatchdogXMLConfigurationData == null)
             {
-                SaveData(null);
+                SaveData(new MonitorConfiguration());
                 _RunTimeWatchdogXMLConfigurationData = _xmlserializer.ReadFromFile<MonitorConfiguration>(_dsFileNameNPath);
             }
 

@@ -296,6 +296,10 @@ namespace Yaulw.Net
             
             if (IPAddress.TryParse(host, out ip))
             {
+                // the local list leaves loopback out, and loopback is always this machine
+                if (IPAddress.IsLoopback(ip))
+                    return true;
+
                 IPAddress[] localIPS = GetAllLocalIPAddresses();
 
                 foreach (IPAddress localip in localIPS)
@@ -341,8 +345,8 @@ namespace Yaulw.Net
         /// </summary>
         public static IPAddress GetIpForHost(string host)
         {
-            // Only the first DNS entry is checked; if it is not a usable IPv4 address, the first
-            // local IP is returned instead.
+            // The first usable IPv4 address among the DNS entries is taken; if there is none, the
+            // first local IP is returned instead.
             string newHost = string.Empty;
             IPAddress ip = IPAddress.None;
 
@@ -352,7 +356,7 @@ namespace Yaulw.Net
                 if (IPAddress.TryParse(host, out ip) == false)
                 {
                     // then let's see if the host is a valid host name
-                    ip = Dns.GetHostEntry(host).AddressList[0];
+                    ip = Array.Find(Dns.GetHostEntry(host).AddressList, a => IPHostHelper.IsValidIPv4Address(a, false));
 
                     // is it a valid IP?
                     if (false == IPHostHelper.IsValidIPv4Address(ip, false))
@@ -445,6 +449,8 @@ namespace Yaulw.Net
                 }
             }
 
+            pingSender.Dispose();
+
             // Return the ping count:
             return nReturn;
         }
@@ -461,10 +467,11 @@ namespace Yaulw.Net
 
             try
             {
-                TcpClient tClient = new TcpClient();
-                tClient.Connect(ip, port);
-                bResults = true;
-                tClient.Close();
+                using (TcpClient tClient = new TcpClient())
+                {
+                    tClient.Connect(ip, port);
+                    bResults = true;
+                }
             }
             catch (Exception)
             {
@@ -474,8 +481,7 @@ namespace Yaulw.Net
         }
 
         /// <summary>
-        /// ReceiveTimeout does not apply to Connect, so the connect can still block for the
-        /// system's default time.
+        /// A timeout above 0 bounds the connect as well as the receive.
         /// </summary>
         public static bool IsPortOpen(IPAddress ip, int port, int nTimeout)
         {
@@ -489,11 +495,11 @@ namespace Yaulw.Net
 
             try
             {
-                TcpClient tClient = new TcpClient();
-                if (nTimeout > 0) tClient.ReceiveTimeout = nTimeout;
-                tClient.Connect(ip, port);
-                bResults = true;
-                tClient.Close();
+                using (TcpClient tClient = new TcpClient())
+                {
+                    if (nTimeout > 0) tClient.ReceiveTimeout = nTimeout;
+                    bResults = tClient.ConnectAsync(ip, port).Wait(nTimeout > 0 ? nTimeout : System.Threading.Timeout.Infinite);
+                }
             }
             catch (Exception)
             {
@@ -806,7 +812,7 @@ namespace Yaulw.Net
 
                 string strReturnPath = System.Convert.ToString(mObj["ProviderName"]);
 
-                mObj = null;
+                mObj.Dispose();
 
                 if (uintDriveType == 4) //Driver Is Network
                 {
@@ -836,7 +842,7 @@ namespace Yaulw.Net
                 UInt32 uintDriveType =
                     System.Convert.ToUInt32(mObj["DriveType"]);
 
-                mObj = null;
+                mObj.Dispose();
 
                 return uintDriveType == 4;
             }

@@ -73,6 +73,8 @@ namespace Yaulw.Net
                 }
                 catch (Exception)
                 {
+                    // a failed read gives null, apart from an empty page
+                    return null;
                 }
             }
 

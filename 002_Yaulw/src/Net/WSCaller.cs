@@ -240,13 +240,17 @@ namespace Yaulw.Net
         {
             try
             {
-                WebClient webClient = new WebClient();
                 XmlReaderSettings readerSettings = new XmlReaderSettings();
                 // DTDs are refused and no resolver is set, so the downloaded description cannot
                 // pull in external entities or documents.
                 readerSettings.DtdProcessing = DtdProcessing.Prohibit;
                 readerSettings.XmlResolver = null;
-                ServiceDescription serviceDescription = ServiceDescription.Read(XmlReader.Create(webClient.OpenRead(wsdlUrl), readerSettings));
+                // closing the reader closes the download stream as well
+                readerSettings.CloseInput = true;
+                ServiceDescription serviceDescription;
+                using (WebClient webClient = new WebClient())
+                using (XmlReader reader = XmlReader.Create(webClient.OpenRead(wsdlUrl), readerSettings))
+                    serviceDescription = ServiceDescription.Read(reader);
 
                 ServiceDescriptionImporter serviceDescriptionImporter = new ServiceDescriptionImporter();
                 // Only the SOAP binding is imported, and Client style generates proxy classes.

@@ -42,8 +42,8 @@ namespace Yaulw.Other
         {
             // driveletter is given without a colon. Example:
             // (@"\\localhost\test","V","editor","editor") gives "net use V: \\localhost\test
-            // /User:editor editor PERSISTENT:YES".
-            string cmdline = "net use " + driveletter + ": " + path + " /User:" + user + " " + pwd + " PERSISTENT:YES";
+            // /User:editor editor /PERSISTENT:YES".
+            string cmdline = "net use " + driveletter + ": " + path + " /User:" + user + " " + pwd + " /PERSISTENT:YES";
 
             return cmdline;
         }
@@ -104,11 +104,10 @@ namespace Yaulw.Other
                     interactive_cmd = "-i ";
 
                 // to normal
-                if (file.ToLower().Contains(".bat") || file.ToLower().Contains(".cmd"))
+                if (file.ToLower().EndsWith(".bat") || file.ToLower().EndsWith(".cmd"))
                 {
-                    // The test is a case-insensitive substring match anywhere in the name, so
-                    // "run.cmdx" or "a.bat.txt" also lands here. -c and -f copy the file to the
-                    // remote computer, replacing any copy already there.
+                    // The test is a case-insensitive match on the file's extension. -c and -f copy
+                    // the file to the remote computer, replacing any copy already there.
                     return "psexec.exe" + " " + // build up the sucker
                            @"\\" + computer +  // build up the sucker a bit more
                            " -u " + user +     // build up the sucker just a bit more

@@ -28,8 +28,9 @@ namespace Yaulw.Other
             // execute
             execBatFile(file.FileNameNPath, bWait, bRunAs);
 
-            // remove bat file...temporary for now...mostly for testing..
-            file.DeleteFile();
+            // remove bat file once it has run; CMD still reads it when we don't wait
+            if (bWait)
+                file.DeleteFile();
 
         }
 
@@ -51,8 +52,9 @@ namespace Yaulw.Other
             // execute
             execBatFile(file.FileNameNPath, bWait, bRunAs);
 
-            // remove bat file...temporary for now...mostly for testing..
-            file.DeleteFile();
+            // remove bat file once it has run; CMD still reads it when we don't wait
+            if (bWait)
+                file.DeleteFile();
         }
 
         /// <summary>
@@ -81,14 +83,20 @@ namespace Yaulw.Other
             processExeInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(FileNameNPath);
 
             // should under windows vista, UAC impersonation be applied?
+            // (the verb is only honoured through the shell, which then shows the window)
             if(bUseRunAs)
+            {
                 processExeInfo.Verb = "runas";
+                processExeInfo.UseShellExecute = true;
+            }
 
             // execute and wait? - which makes it a synchronized operation
-            var tmpExe = System.Diagnostics.Process.Start(processExeInfo);
-            // Waits with no timeout, so a command that never ends blocks the caller.
-            if (bWait)
-                tmpExe.WaitForExit();
+            using (var tmpExe = System.Diagnostics.Process.Start(processExeInfo))
+            {
+                // Waits with no timeout, so a command that never ends blocks the caller.
+                if (bWait)
+                    tmpExe.WaitForExit();
+            }
         }
     }
 }

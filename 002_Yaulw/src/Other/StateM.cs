@@ -54,12 +54,12 @@ namespace Yaulw.Other
         }
 
         /// <summary>
-        /// The finalizer passes true, so stored disposable objects are also disposed on the
-        /// finalizer thread.
+        /// The finalizer passes false, so stored objects, which may be finalized already, are not
+        /// touched on the finalizer thread.
         /// </summary>
         ~StateM()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
 

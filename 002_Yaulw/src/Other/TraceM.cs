@@ -38,22 +38,25 @@ namespace Yaulw.Other
         // mark the begin time of a trace on this thread
         public static void TraceBegin()
         {
-            // Begins made while tracing is off are not recorded. If tracing is turned on between a
-            // Begin and its End, the End can pop an empty stack, which throws
-            // InvalidOperationException.
+            // Begins made while tracing is off are not recorded, so an End whose Begin was not
+            // recorded writes nothing.
             if (!EnableTracing)
                 return;
 
             // get TLS values quick
             uint threadID = unchecked((uint)System.Threading.Thread.CurrentThread.ManagedThreadId);
 
-            // create entries..
-            if (!s_ThreadTraceBeginTSMap.ContainsKey(threadID))
-                s_ThreadTraceBeginTSMap[threadID] = new Stack<DateTime>();
+            // the map is shared by all threads
+            lock (s_ThreadTraceBeginTSMap)
+            {
+                // create entries..
+                if (!s_ThreadTraceBeginTSMap.ContainsKey(threadID))
+                    s_ThreadTraceBeginTSMap[threadID] = new Stack<DateTime>();
 
 
-            // perform masked trace.
-            s_ThreadTraceBeginTSMap[threadID].Push(DateTime.Now);
+                // perform masked trace.
+                s_ThreadTraceBeginTSMap[threadID].Push(DateTime.Now);
+            }
         }
 
         // write the time taken since the matching TraceBegin on this thread
@@ -61,24 +64,27 @@ namespace Yaulw.Other
         {
             // Begins nest per thread, and each End pairs with the latest open Begin. Example:
             // Begin A, Begin B, End reports B's time, then End reports A's. An End with no open
-            // Begin on a thread that traced before throws InvalidOperationException.
+            // Begin writes nothing.
             if (!EnableTracing)
                 return;
 
             // get TLS values quick
             uint threadID = unchecked((uint)System.Threading.Thread.CurrentThread.ManagedThreadId);
 
-            // look up entries..
-            if (s_ThreadTraceBeginTSMap.ContainsKey(threadID))
+            // look up entries.. (the map is shared by all threads)
+            lock (s_ThreadTraceBeginTSMap)
             {
-                // get begintime
-                DateTime dtBegin = s_ThreadTraceBeginTSMap[threadID].Pop();
+                if (s_ThreadTraceBeginTSMap.ContainsKey(threadID) && s_ThreadTraceBeginTSMap[threadID].Count > 0)
+                {
+                    // get begintime
+                    DateTime dtBegin = s_ThreadTraceBeginTSMap[threadID].Pop();
 
-                // get difftime
-                TimeSpan dtDiff = (DateTime.Now - dtBegin);
+                    // get difftime
+                    TimeSpan dtDiff = (DateTime.Now - dtBegin);
 
-                // perform masked trace.
-                System.Diagnostics.Trace.WriteLine(CustomMessage + " (Time Taken in ms " + dtDiff.TotalMilliseconds.ToString() + ")");
+                    // perform masked trace.
+                    System.Diagnostics.Trace.WriteLine(CustomMessage + " (Time Taken in ms " + dtDiff.TotalMilliseconds.ToString() + ")");
+                }
             }
         }
 

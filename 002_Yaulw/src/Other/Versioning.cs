@@ -165,8 +165,8 @@ namespace Yaulw.Other
             BuildNumber = STAR_ALL;
             RevisionNumber = STAR_ALL;
 
-            // An empty segment, as in "1..2", makes Int32.Parse throw. The catch below then stops
-            // parsing and leaves that part and every later part as STAR_ALL.
+            // An empty segment, as in "1..2", or a number past int's range makes Int32.Parse
+            // throw, and the string is refused.
             string[] parts = strVersion.Split(new char[] { '.' });
 
             try
@@ -198,6 +198,7 @@ namespace Yaulw.Other
             }
             catch (Exception)
             {
+                throw new ArgumentException("Invalid Version String");
             }
         }
 

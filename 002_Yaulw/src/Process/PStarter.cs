@@ -48,17 +48,18 @@ namespace Yaulw.Process
             {
                 try
                 {
-                    Process a = Process.Start(p);
-
-                    // The output is read to the end before WaitForExit. Waiting first could block
-                    // if the child fills the output pipe.
-                    retVal = a.StandardOutput.ReadToEnd();
-
-                    a.WaitForExit();
-
-                    if (string.IsNullOrEmpty(retVal))
+                    using (Process a = Process.Start(p))
                     {
+                        // The output is read to the end before WaitForExit. Waiting first could
+                        // block if the child fills the output pipe.
                         retVal = a.StandardOutput.ReadToEnd();
+
+                        a.WaitForExit();
+
+                        if (string.IsNullOrEmpty(retVal))
+                        {
+                            retVal = a.StandardOutput.ReadToEnd();
+                        }
                     }
                 }
                 catch (Exception e)
@@ -88,17 +89,18 @@ namespace Yaulw.Process
                 try
                 {
                     // Get the Process 
-                    Process t = Process.Start(processStart);
+                    using (Process t = Process.Start(processStart))
+                    {
+                        // record it, lowercased as ContainsProcessExe compares it
+                        _StartedProcesses[(uint)t.Id] = processStart.FileName.ToLower();
 
-                    // record it, lowercased as ContainsProcessExe compares it
-                    _StartedProcesses[(uint)t.Id] = processStart.FileName.ToLower();
+                        // Wait loading to finish  
+                        if (bWait)
+                            t.WaitForExit();
 
-                    // Wait loading to finish  
-                    if (bWait)
-                        t.WaitForExit();
-
-                    // return 
-                    return (uint)t.Id;
+                        // return 
+                        return (uint)t.Id;
+                    }
                 }
                 catch (Exception)
                 {

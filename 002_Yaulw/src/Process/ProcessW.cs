@@ -188,10 +188,9 @@ namespace Yaulw.Process
             try
             {
                 string Query = string.Format("SELECT CommandLine from Win32_Process WHERE ProcessId = {0}", ProcessId);
-                ManagementObjectSearcher query = new ManagementObjectSearcher(Query);
-                ManagementObjectCollection processList = query.Get();
-
                 // there should only be 1 record
+                using (ManagementObjectSearcher query = new ManagementObjectSearcher(Query))
+                using (ManagementObjectCollection processList = query.Get())
                 if (processList != null && processList.Count > 0)
                 {
                     foreach (ManagementObject obj in processList)
@@ -211,10 +210,10 @@ namespace Yaulw.Process
                                 // the path is the text between the first pair of quotes.
                                 int indexOfSecond = indexOfFirst >= 0 ? CommandLine.IndexOf('\"', indexOfFirst + 1) : -1;
 
-                                if (indexOfFirst > -1 && indexOfSecond > -1)
+                                if (indexOfFirst == 0 && indexOfSecond > -1)
                                 {
-                                    // The path is the text between the two quotes, wherever the
-                                    // first one stands.
+                                    // The path is the text between the two quotes that open the
+                                    // line.
                                     ProcessFileNameNPath = Win32.Functions.GetLongFileNameNPathOrPath(CommandLine.Substring(indexOfFirst + 1, indexOfSecond - indexOfFirst - 1));
                                     // The parameters start two characters after the closing quote,
                                     // which skips the quote and one separating space. For example,

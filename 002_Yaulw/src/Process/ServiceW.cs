@@ -79,9 +79,16 @@ namespace Yaulw.Process
 
             if (service != null)
             {
-                // For an unknown service, reading Status throws here, and that exception is not
-                // caught in this method.
-                bool running = (service.Status == ServiceControllerStatus.Running);
+                // For an unknown service, reading Status throws; that gives false.
+                bool running = false;
+                try
+                {
+                    running = (service.Status == ServiceControllerStatus.Running);
+                }
+                catch (Exception)
+                {
+                    // do nothing
+                }
                 service.Dispose();
 
                 return running;
@@ -153,7 +160,16 @@ namespace Yaulw.Process
 
             if (service != null)
             {
-                bool running = (service.Status == ServiceControllerStatus.Running);
+                // An unknown service throws here too, which gives false.
+                bool running = false;
+                try
+                {
+                    running = (service.Status == ServiceControllerStatus.Running);
+                }
+                catch (Exception)
+                {
+                    // do nothing
+                }
                 service.Dispose();
 
                 return running;

@@ -81,9 +81,9 @@ namespace Yaulw.Registry
         /// </summary>
         ~RegKey()
         {
-            // Runs during finalization as well as from Dispose, so Dispose(bool) must touch only
-            // this object's own fields.
-            Dispose(true);
+            // The key is not closed from the finalizer thread; the RegistryKey releases its own
+            // handle there.
+            Dispose(false);
         }
 
         /// <summary>
@@ -147,8 +147,12 @@ namespace Yaulw.Registry
             Byte[] Value = null;
             try
             {
-                // Reads the value as text and maps each character to one byte by parsing it as a
-                // decimal digit, so "120" yields {1,2,0}.
+                // A binary value, as the byte-array SetVal writes it, is returned as stored.
+                if (_RegKey != null && _RegKey.GetValue(strKeyValue) is Byte[])
+                    return (Byte[])_RegKey.GetValue(strKeyValue);
+
+                // Other values are read as text, each character mapped to one byte by parsing it
+                // as a decimal digit, so "120" yields {1,2,0}.
                 string temp = GetVal<string>(strKeyValue, string.Empty);
 
                 if (!string.IsNullOrEmpty(temp))
@@ -469,10 +473,11 @@ namespace Yaulw.Registry
         /// <param name="disposing">true:代码中主动显式调用Dispose函数释放对象</param>
         protected virtual void Dispose(bool disposing)
         {
-            // Guards repeated calls; only the reference is dropped here, the RegistryKey handle is
-            // not closed here.
+            // Guards repeated calls; an explicit Dispose also closes the RegistryKey handle.
             if (!_disposed)
             {
+                if (disposing && _RegKey != null)
+                    _RegKey.Close();
                 //清理非托管资源
                 _RegKey = null;
                 //进行标记

@@ -22,6 +22,6 @@ namespace Yaulw.Win32
         [DllImport("shell32.dll")]
         public static extern bool ShellExecuteEx(ref Structures.ShellExecuteInfo lpExecInfo);
         [DllImport("shell32.dll")]
-        public static extern long SHGetFolderPath(System.IntPtr hwndOwner, int nFolder, System.IntPtr hToken, int dwFlags, [Out] StringBuilder pszPath);
+        public static extern int SHGetFolderPath(System.IntPtr hwndOwner, int nFolder, System.IntPtr hToken, int dwFlags, [Out] StringBuilder pszPath);
     }
 }

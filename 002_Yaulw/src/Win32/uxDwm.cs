@@ -6,7 +6,7 @@ namespace Yaulw.Win32
     {
         // C#用AeroGlassの利用
         [DllImport("dwmapi.dll")]
-        public static extern long DwmIsCompositionEnabled(ref bool pfEnabled);
+        public static extern int DwmIsCompositionEnabled(ref bool pfEnabled);
 
         // Check "Use visual stlyes on controls and windows" is enabled
         [DllImport("uxTheme.dll")]

@@ -186,8 +186,10 @@ namespace Yaulw.WinForms {
             _title = title;
             // Deciding this before the hook is installed matters because HookCallback reads
             // _IsDesktopOwner to skip centering.
-            _IsDesktopOwner = owner.Handle == Functions.GetDestopWindow().Handle;
-            if (TitleBarIcon != null) _hIcon = TitleBarIcon.ToBitmap().GetHicon(); else _hIcon = IntPtr.Zero;
+            // No owner counts as the desktop.
+            _IsDesktopOwner = owner == null || owner.Handle == Functions.GetDestopWindow().Handle;
+            // The icon's own handle is used, so no handle is made per box.
+            if (TitleBarIcon != null) _hIcon = TitleBarIcon.Handle; else _hIcon = IntPtr.Zero;
             // WH_CBT is installed for the calling thread only, right before MessageBox.Show, so
             // the callback sees the activation of the box this call creates. All state is static,
             // so two boxes shown at once on different threads would overwrite each other's _msg,
