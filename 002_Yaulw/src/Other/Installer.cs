@@ -69,10 +69,11 @@ namespace Yaulw.Other
             // A missing folder returns false and no command is run.
             if (Directory.Exists(FolderNPath))
             {
-                // The folder and the grant are quoted, so spaces are fine in both. Example:
-                // ("C:\My App","Users") gives cacls "C:\My App" /t /e /g "Users:f". /t covers
-                // subfolders, /e edits the ACL instead of replacing it, and f means full control.
-                string cmd = @"cacls """ + FolderNPath + @""" /t /e /g """ + UserOrGroup + @":f""";
+                // The folder is quoted, so spaces are fine there; UserOrGroup is not quoted.
+                // Example: ("C:\My App","Users") gives cacls "C:\My App" /t /e /g Users:f. /t
+                // covers subfolders, /e edits the ACL instead of replacing it, and f means full
+                // control.
+                string cmd = @"cacls """ + FolderNPath + @""" /t /e /g " + UserOrGroup + ":f";
 
                 // Only the exact text "Invalid arguments." counts as failure; any other output,
                 // including other error text, returns true.
