@@ -148,8 +148,9 @@ namespace Yaulw.Registry
             try
             {
                 // A binary value, as the byte-array SetVal writes it, is returned as stored.
-                if (_RegKey != null && _RegKey.GetValue(strKeyValue) is Byte[])
-                    return (Byte[])_RegKey.GetValue(strKeyValue);
+                Value = (_RegKey != null) ? _RegKey.GetValue(strKeyValue) as Byte[] : null;
+                if (Value != null)
+                    return Value;
 
                 // Other values are read as text, each character mapped to one byte by parsing it
                 // as a decimal digit, so "120" yields {1,2,0}.
