@@ -621,10 +621,10 @@ namespace Yaulw.Monitor
                 if (this.LastStartedTimes.Count == 0) return false;
                 else
                 {
-                    int failCount = GetStartTimesInGivenTimeSpan(span);
+                    int startCount = GetStartTimesInGivenTimeSpan(span);
                     // Counts starts in the window and is true only when they are strictly more
                     // than nMaxTry.
-                    return failCount > nMaxTry;
+                    return startCount > nMaxTry;
                 }
             }
             #endregion
@@ -1014,8 +1014,8 @@ namespace Yaulw.Monitor
                 if (this.LastStartedTimes.Count == 0) return false;
                 else
                 {
-                    int failCount = GetStartTimesInGivenTimeSpan(span);
-                    return failCount > nMaxTry;
+                    int startCount = GetStartTimesInGivenTimeSpan(span);
+                    return startCount > nMaxTry;
                 }
             }
             internal void AddFailTime(System.DateTime dtFail, int nMaxCapacity)

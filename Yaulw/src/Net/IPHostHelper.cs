@@ -71,18 +71,18 @@ namespace Yaulw.Net
                 return false;
             }
             // Private network ranges (including loopback and link-local)
-            string[] ip1 = { "192.168.0.0", "10.0.0.0", "172.16.0.0", "127.0.0.1", "169.254.0.0" };
-            string[] mask1 = { "255.255.0.0", "255.0.0.0", "255.240.0.0", "255.0.0.0", "255.255.0.0" };
+            string[] networks = { "192.168.0.0", "10.0.0.0", "172.16.0.0", "127.0.0.1", "169.254.0.0" };
+            string[] masks = { "255.255.0.0", "255.0.0.0", "255.240.0.0", "255.0.0.0", "255.255.0.0" };
             // Both the address and the mask are built from the same byte order, so the AND compare
             // is valid whatever the machine's endianness.
             uint ipInt = BitConverter.ToUInt32(ip.GetAddressBytes(), 0);
-            for (int i = 0; i < mask1.Length; i++)
+            for (int i = 0; i < masks.Length; i++)
             {
-                IPAddress ip2 = IPAddress.Parse(ip1[i]);
-                uint ipInt2 = BitConverter.ToUInt32(ip2.GetAddressBytes(), 0);
-                IPAddress ip3 = IPAddress.Parse(mask1[i]);
-                uint ipInt3 = BitConverter.ToUInt32(ip3.GetAddressBytes(), 0);
-                if ((ipInt & ipInt3) == (ipInt2 & ipInt3))
+                IPAddress network = IPAddress.Parse(networks[i]);
+                uint networkInt = BitConverter.ToUInt32(network.GetAddressBytes(), 0);
+                IPAddress mask = IPAddress.Parse(masks[i]);
+                uint maskInt = BitConverter.ToUInt32(mask.GetAddressBytes(), 0);
+                if ((ipInt & maskInt) == (networkInt & maskInt))
                 {
                     return true; // IPv4 address is in range of private IP address
                 }

@@ -127,7 +127,7 @@ namespace Yaulw.Other
         {
             lock (_lock)
             {
-                bool bErrorSetState = false;
+                bool bStateSet = false;
 
                 // if string then it is MORE complicated...!
                 if (ObjTool.IsOfTypeConvertibleToString<T>(Value))
@@ -135,18 +135,18 @@ namespace Yaulw.Other
                     // if we can come store this type as a string, we are okee also..
                     string sValue = ObjTool.ConvertObjToString<T>(Value);
 
-                    bErrorSetState = SetStateValue(stateKey, sValue);
+                    bStateSet = SetStateValue(stateKey, sValue);
                 }
                 else
                 {
                     // else if not type of type string - but can be stored in object, do so!
                     // dont lookup any types but simply store whatever you are provided...SHOULD WORK CLIENT SIDE...
                     // NOTE: will simply fail a lot though...no support for this case..Except for true static or globally accepted structures..
-                    bErrorSetState = SetStateValue(stateKey, (object)Value);
+                    bStateSet = SetStateValue(stateKey, (object)Value);
                 }
 
                 // True when the value was stored.
-                return bErrorSetState;
+                return bStateSet;
             }
         }
 

@@ -336,17 +336,17 @@ namespace Yaulw.Other
         {
             if (obj is Versioning)
             {
-                Versioning ToBeComaredWith = (Versioning)obj;
+                Versioning ToBeComparedWith = (Versioning)obj;
 
                 int Result = 0;
                 
-                Result = _MajorVersion.CompareTo(ToBeComaredWith._MajorVersion);
+                Result = _MajorVersion.CompareTo(ToBeComparedWith._MajorVersion);
                 if (Result == 0)
-                    Result = _MinorVersion.CompareTo(ToBeComaredWith._MinorVersion);
+                    Result = _MinorVersion.CompareTo(ToBeComparedWith._MinorVersion);
                 if (Result == 0)
-                    Result = _BuildNumber.CompareTo(ToBeComaredWith._BuildNumber);
+                    Result = _BuildNumber.CompareTo(ToBeComparedWith._BuildNumber);
                 if (Result == 0)
-                    Result = _RevisionNumber.CompareTo(ToBeComaredWith._RevisionNumber);
+                    Result = _RevisionNumber.CompareTo(ToBeComparedWith._RevisionNumber);
 
                 return Result;
             }

@@ -48,17 +48,17 @@ namespace Yaulw.Process
             {
                 try
                 {
-                    using (Process a = Process.Start(p))
+                    using (Process process = Process.Start(p))
                     {
                         // The output is read to the end before WaitForExit. Waiting first could
                         // block if the child fills the output pipe.
-                        retVal = a.StandardOutput.ReadToEnd();
+                        retVal = process.StandardOutput.ReadToEnd();
 
-                        a.WaitForExit();
+                        process.WaitForExit();
 
                         if (string.IsNullOrEmpty(retVal))
                         {
-                            retVal = a.StandardOutput.ReadToEnd();
+                            retVal = process.StandardOutput.ReadToEnd();
                         }
                     }
                 }
@@ -89,17 +89,17 @@ namespace Yaulw.Process
                 try
                 {
                     // Get the Process 
-                    using (Process t = Process.Start(processStart))
+                    using (Process process = Process.Start(processStart))
                     {
                         // record it, lowercased as ContainsProcessExe compares it
-                        _StartedProcesses[(uint)t.Id] = processStart.FileName.ToLower();
+                        _StartedProcesses[(uint)process.Id] = processStart.FileName.ToLower();
 
                         // Wait loading to finish  
                         if (bWait)
-                            t.WaitForExit();
+                            process.WaitForExit();
 
                         // return 
-                        return (uint)t.Id;
+                        return (uint)process.Id;
                     }
                 }
                 catch (Exception)

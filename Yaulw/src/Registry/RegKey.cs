@@ -43,9 +43,9 @@ namespace Yaulw.Registry
 
             // Read-only opens use ReadSubTree; writable ones use ReadWriteSubTree, and
             // CreateSubKey creates the key when it is absent.
-            RegistryKeyPermissionCheck x = RegistryKeyPermissionCheck.ReadSubTree;
+            RegistryKeyPermissionCheck permissionCheck = RegistryKeyPermissionCheck.ReadSubTree;
             if (!bReadOnly)
-                x = RegistryKeyPermissionCheck.ReadWriteSubTree;
+                permissionCheck = RegistryKeyPermissionCheck.ReadWriteSubTree;
 
             // Read-only opens of a key that does not exist leave _RegKey null, and every instance
             // method then returns its default or false instead of throwing. A root outside these
@@ -58,19 +58,19 @@ namespace Yaulw.Registry
                     if (bReadOnly)
                         _RegKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(sKey);
                     else
-                        _RegKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(sKey, x);
+                        _RegKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(sKey, permissionCheck);
                     break;
                 case HKEYRoot.CurrentUser:
                     if (bReadOnly)
-                        _RegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sKey, x);
+                        _RegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(sKey, permissionCheck);
                     else
-                        _RegKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(sKey, x);
+                        _RegKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(sKey, permissionCheck);
                     break;
                 case HKEYRoot.LocalMachine:
                     if (bReadOnly)
-                        _RegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sKey, x);
+                        _RegKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sKey, permissionCheck);
                     else
-                        _RegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(sKey, x);
+                        _RegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(sKey, permissionCheck);
                     break;
             }
         }

@@ -151,10 +151,10 @@ namespace Yaulw.Thread
         private WindowType[] m_WindowTypes;
 
         /// <summary>
-        /// Despite the s_ prefix this is per instance. Keys are matched by Key.ToString(), not by
-        /// reference, so two WindowType objects whose Key has the same name count as one type.
+        /// Keys are matched by Key.ToString(), not by reference, so two WindowType objects whose
+        /// Key has the same name count as one type.
         /// </summary>
-        private Dictionary<WindowType, List<Object>> s_WindowsToManage = new Dictionary<WindowType, List<Object>>();
+        private Dictionary<WindowType, List<Object>> m_WindowsToManage = new Dictionary<WindowType, List<Object>>();
 
         /// <summary>
         /// Initializes the windowTypes parameter as a collection of objects
@@ -301,29 +301,29 @@ namespace Yaulw.Thread
 
         protected List<Object> GetObjects(Enum windowKey)
         {
-            foreach (WindowType window in this.s_WindowsToManage.Keys)
+            foreach (WindowType window in this.m_WindowsToManage.Keys)
             {
                 // Lookup is a linear scan comparing enum names, so keys from different enum types
                 // with the same member name collide.
                 if (window.Key.ToString() == windowKey.ToString())
-                    return this.s_WindowsToManage[window];
+                    return this.m_WindowsToManage[window];
             }
             return null;
         }
 
         protected List<Object> GetObjects(WindowType window)
         {
-            foreach (WindowType w in this.s_WindowsToManage.Keys)
+            foreach (WindowType w in this.m_WindowsToManage.Keys)
             {
                 if (w.Key.ToString() == window.Key.ToString())
-                    return this.s_WindowsToManage[w];
+                    return this.m_WindowsToManage[w];
             }
             return null;
         }
 
         protected WindowType GetType(Enum windowKey)
         {
-            foreach (WindowType window in this.s_WindowsToManage.Keys)
+            foreach (WindowType window in this.m_WindowsToManage.Keys)
             {
                 if (window.Key.ToString() == windowKey.ToString())
                     return window;
@@ -409,15 +409,15 @@ namespace Yaulw.Thread
         {
             // Each list is drained before the map is cleared; DeleteObject does not modify the key
             // collection, so enumerating Keys here is valid.
-            foreach (WindowType win in this.s_WindowsToManage.Keys)
+            foreach (WindowType win in this.m_WindowsToManage.Keys)
                 while (DeleteObject(win)) ;
-            this.s_WindowsToManage.Clear();
+            this.m_WindowsToManage.Clear();
         }
 
         protected bool AddWindowTypeToManage(WindowType window)
         {
             if (window != null && !IsWindowTypeManaged(window))
-                this.s_WindowsToManage[window] = new List<Object>();
+                this.m_WindowsToManage[window] = new List<Object>();
             // Returns true also when the type was already managed; false only for a null window.
             return IsWindowTypeManaged(window);
         }
@@ -426,7 +426,7 @@ namespace Yaulw.Thread
         {
             if (window != null)
             {
-                foreach (WindowType w in this.s_WindowsToManage.Keys)
+                foreach (WindowType w in this.m_WindowsToManage.Keys)
                 {
                     if (w.Key.ToString() == window.Key.ToString())
                         return true;
