@@ -86,9 +86,8 @@ namespace Yaulw.Monitor
                     // keeps its entries. Every item goes through AddProcessExe, so on load files
                     // that no longer exist, excluded names and duplicates are dropped.
                     if (value == null) return;
-                    ProcessExe[] arr = value;
                     m_ArrayList.Clear();
-                    foreach (ProcessExe p in arr) AddProcessExe(p);
+                    foreach (ProcessExe p in value) AddProcessExe(p);
                 }
             }
 
@@ -706,9 +705,8 @@ namespace Yaulw.Monitor
                     // on this machine and duplicate names are dropped when the configuration is
                     // loaded.
                     if (value == null) return;
-                    ServiceExe[] arr = value;
                     m_ArrayList.Clear();
-                    foreach (ServiceExe p in arr) AddServiceExe(p);
+                    foreach (ServiceExe p in value) AddServiceExe(p);
                 }
             }
 
@@ -835,8 +833,7 @@ namespace Yaulw.Monitor
 
             private bool ServiceExistsLocally(ServiceExe serviceExe)
             {
-                bool result = Yaulw.Process.ServiceW.DoesServiceExist(serviceExe.Name);
-                return result;
+                return Yaulw.Process.ServiceW.DoesServiceExist(serviceExe.Name);
             }
             #endregion
 

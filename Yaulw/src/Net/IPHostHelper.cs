@@ -639,16 +639,11 @@ namespace Yaulw.Net
                         string left = ss[0];
                         string right = ss[1];
 
-                        string tmp = "";
-
                         //catch the datasource pair:
-                        if (string.Compare(ss[0].ToUpper().Trim(), "DATA SOURCE", true) == 0)
+                        if (string.Compare(left.ToUpper().Trim(), "DATA SOURCE", true) == 0)
                         {
                             if (string.IsNullOrEmpty(right) == false)
-                            {
-                                tmp = right.Trim();
-                                return tmp;
-                            }
+                                return right.Trim();
                         }
 
 
@@ -692,7 +687,7 @@ namespace Yaulw.Net
                         string right = ss[1];
 
                         //catch the datasource pair:
-                        if (string.Compare(ss[0].ToUpper().Trim(), "DATA SOURCE", true) == 0)
+                        if (string.Compare(left.ToUpper().Trim(), "DATA SOURCE", true) == 0)
                             return string.IsNullOrEmpty(right) == false;
                     }
                     catch (Exception)

@@ -319,9 +319,7 @@ namespace Yaulw.Other
         {
             // Goes through the four-part constructor, so the clone keeps any wildcard parts as
             // STAR_ALL.
-            Versioning nVersioning = new Versioning(_MajorVersion, _MinorVersion, _BuildNumber, _RevisionNumber);
-
-            return nVersioning;
+            return new Versioning(_MajorVersion, _MinorVersion, _BuildNumber, _RevisionNumber);
         }
 
         #endregion

@@ -62,9 +62,8 @@ namespace Yaulw.Process
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    string msg = e.Message;
                     // do nothing
                 }
             }
@@ -172,7 +171,7 @@ namespace Yaulw.Process
                             User32.PostMessage(Handle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
 
                             // give it a second but waiting won't help, since the window can't close while the process is frozen lol
-                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)MainWindowCloseWaitTimeInSeconds));
+                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(MainWindowCloseWaitTimeInSeconds));
 
                             // this isn't fool proof, and the process might not have listened to that call
                             try
@@ -203,7 +202,7 @@ namespace Yaulw.Process
                     }
 
                     // give it a second but waiting won't help, since the window can't close while the process is frozen lol
-                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)CloseWaitTimeInSeconds));
+                    System.Threading.Thread.Sleep(TimeSpan.FromSeconds(CloseWaitTimeInSeconds));
 
                     // finally see if the process has any handle on it's process id
                     try

@@ -116,11 +116,9 @@ namespace Yaulw.Process
                 return false;
 
             if (nStartupDelayInSeconds > 0)
-                System.Threading.Thread.Sleep(TimeSpan.FromSeconds((double)nStartupDelayInSeconds));
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nStartupDelayInSeconds));
 
-            bool Success = StartService(ServiceName, WaitTimeoutInSeconds);
-
-            return Success;
+            return StartService(ServiceName, WaitTimeoutInSeconds);
         }
 
         #endregion
@@ -150,7 +148,7 @@ namespace Yaulw.Process
                     // A timeout of 0 or less starts the service without waiting, so the result
                     // reflects the status right after the start request.
                     if (WaitTimeoutInSeconds > 0)
-                        service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds((double)WaitTimeoutInSeconds));
+                        service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(WaitTimeoutInSeconds));
                 }
             }
             catch (Exception)
@@ -202,7 +200,7 @@ namespace Yaulw.Process
                     service.Stop();
 
                     if (WaitTimeoutInSeconds > 0)
-                        service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds((double)WaitTimeoutInSeconds));
+                        service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(WaitTimeoutInSeconds));
                 }
             }
             catch (Exception)

@@ -74,7 +74,7 @@ namespace Yaulw.WinForms {
                 var wndHelper = new WindowInteropHelper(parent);
                 if (wndHelper.Handle != IntPtr.Zero) return Show(Yaulw.Win32.Convert.ConverthWndToIWin32Window(wndHelper.Handle), Title, Text, MsgBoxButtons, MsgBoxIcon, DefaultTitleBarIcon);
             }
-            return Show((IWin32Window)Functions.GetDestopWindow(), Title, Text, MsgBoxButtons, MsgBoxIcon, DefaultTitleBarIcon);
+            return Show(Functions.GetDestopWindow(), Title, Text, MsgBoxButtons, MsgBoxIcon, DefaultTitleBarIcon);
         }
 
         public static DialogResult Show(IWin32Window parent, string Title, string Text,
@@ -83,7 +83,7 @@ namespace Yaulw.WinForms {
         }
         public static DialogResult Show(string Title, string Text,
                                         MessageBoxButtons MsgBoxButtons, MessageBoxIcon MsgBoxIcon) {
-            return Show((IWin32Window)Functions.GetDestopWindow(), Title, Text, MsgBoxButtons, MsgBoxIcon, DefaultTitleBarIcon);
+            return Show(Functions.GetDestopWindow(), Title, Text, MsgBoxButtons, MsgBoxIcon, DefaultTitleBarIcon);
         }
 
         // ShowMsgBoxWarning
@@ -234,8 +234,7 @@ namespace Yaulw.WinForms {
             if (!String.IsNullOrEmpty(msg) && msg.Length > 0 && msg.Length < MaxNumberOfCharactersPerLine) {
                 string[] msgLines = msg.Split('\n');
                 StringBuilder sb_msg = new StringBuilder();
-                foreach (string origLine in msgLines) {
-                    string line = origLine;
+                foreach (string line in msgLines) {
                     sb_msg.Append(line.PadRight((int)MaxNumberOfCharactersPerLine)); // hackiness to emulate MessageBox size change
                     sb_msg.Append("\n");
                 }
@@ -304,8 +303,7 @@ namespace Yaulw.WinForms {
                                 }
                             }
                         }
-                        foreach (string origPart in msgLineParts) {
-                            string curPart = origPart;
+                        foreach (string curPart in msgLineParts) {
                             if (curPart.Length == MaxNumberOfCharactersPerLine) {
                                 sb_msg.Append(curPart);
                                 sb_msg.Append("\n"); // hackiness to emulate MessageBox size change
