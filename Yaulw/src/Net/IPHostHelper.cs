@@ -520,7 +520,7 @@ namespace Yaulw.Net
             {
                 using (var oWebclient = new WebClient())
                 {
-                    oWebclient.Headers.Add("user-agent", @"Mozilla/5.0 (Windows NT 6.1; WOW64; rv:12.0) Gecko/20100101 Firefox/12.0");
+                    oWebclient.Headers.Add("user-agent", WCHelper.USER_AGENT_GENERIC);
                     UTF8Encoding utf8 = new UTF8Encoding();
                     string ipaddr = null;
                     bool done = false;
